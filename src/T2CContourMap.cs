@@ -181,9 +181,10 @@ namespace TELSAFEN
                         ++searching;
                     }
 
-                    // Stops after returning to the start via the starting backtrack, or after the
-                    // third revisit, so the walk cannot loop forever.
-                    if(currentNeighbor == boundary)                                     // if we have visited our original boundary
+                    // Stops once the walk is back in its first state (on the starting boundary, or
+                    // about to enter it, with the starting backtrack), from where it would only
+                    // repeat itself; or after the third revisit, so the walk cannot loop forever.
+                    if(currentNeighbor == boundary || (currentBoundary == boundary && backtrack == currentBacktrack))  // if we have visited our original boundary
                     {
                         ++revisit;                                                  // we have visited it again
                         if(revisit > 2 || backtrack == currentBacktrack)                // if we revisited it too often, or we are back at the initial backtrack
