@@ -110,10 +110,11 @@ namespace TELSAFEN
 
             // Contour ids start at 2 so they never collide with 0 (free) or 1 (untraced block).
             uint nextContourID = 2;
-            // Skipping to a free tile first and then to a blocked one yields a blocked tile
-            // reached from free space in row-major order. A result of 0 means no untraced blocked
-            // tile is left, which is safe because index 0 is always a frame tile.
-            int lastFilledTileStartingPoint = nextTileStartingAt(nextTileStartingAt(0, false), true);            // find the first WALLED tile on the blockmap
+            // The first start is the first blocked tile in row-major order, even one before any
+            // free tile; later starts skip to a free tile first and then to a blocked one. A result
+            // of 0 means no untraced blocked tile is left, which is safe because index 0 is always
+            // a frame tile.
+            int lastFilledTileStartingPoint = nextTileStartingAt(0, true);            // find the first WALLED tile on the blockmap
             while(lastFilledTileStartingPoint != 0)
             {
                 int boundary = lastFilledTileStartingPoint;                              // the initial boundary is the last WALLED tile on the blockmap

@@ -47,6 +47,8 @@ namespace TELSAFEN.Tests
             "1,2 1,4 6,4 6,1 1,1 1,2 | 3,3 3,2 4,2 4,3 3,3")]
         // a block touching the map edge: the outline closes against the edge
         [InlineData("..../##../....", 1, 1, "0,2 2,2 2,1 0,1 0,0 4,0 4,3 0,3 0,2")]
+        // a block before the first free tile, here in the top-left corner, is traced too
+        [InlineData("#../.../...", 1, 1, "1,3 1,2 0,2 0,0 3,0 3,3 1,3")]
         // a start the outline passes twice (touching the edge and a diagonal block) is walked
         // round once
         [InlineData(".#../..#./....", 1, 1, "1,2 1,3 0,3 0,0 4,0 4,3 2,3 2,2 3,2 3,1 2,1 2,2 1,2")]
