@@ -10,7 +10,7 @@ namespace Example
 {
     /// <summary>
     /// Reads a text map, traces it with T2CContourMap and prints one contour a line, each point
-    /// as x,y; the library's trace goes to standard error through Debug.Log.
+    /// as x,y, then its T2CEdgeMap; the library's trace goes to standard error through Debug.Log.
     /// </summary>
     public static class Program
     {
@@ -31,7 +31,22 @@ namespace Example
             {
                 Console.WriteLine(FormatContour(contour));
             }
+
+            var edgeMap = new T2CEdgeMap(tileInfo);
+            foreach (string row in FormatEdgeRows(edgeMap, (int)tileInfo.GetLayerSize().x))
+            {
+                Console.WriteLine(row);
+            }
             return 0;
+        }
+
+        // One line per layer row, row 0 first, each tile's T2CEdges as one lowercase hex digit.
+        public static IEnumerable<string> FormatEdgeRows(T2CEdgeMap edgeMap, int width)
+        {
+            for (int start = 0; start < edgeMap.edges.Count; start += width)
+            {
+                yield return string.Concat(edgeMap.edges.GetRange(start, width).Select(e => ((int)e).ToString("x")));
+            }
         }
 
         public static string FormatContour(List<Vector2> contour)

@@ -36,6 +36,21 @@ namespace TELSAFEN
         private List<T2CEdges> _edges = new List<T2CEdges>();
         #endregion
 
+        #region Properties
+        // ----------------------------------------
+        /// <summary>
+        /// Gets the edges.
+        /// </summary>
+        /// <value>The edges, one entry per layer tile in row-major order.</value>
+        public List<T2CEdges> edges
+        {
+            get
+            {
+                return _edges;
+            }
+        }
+        #endregion
+
         // ----------------------------------------
         public T2CEdgeMap(T2CTileInfo tileInfo)
         {
