@@ -40,8 +40,8 @@ namespace TELSAFEN.Tests
         }
 
         [Theory]
-        // a single isolated tile is a closed square
-        [InlineData(".../.#./...", 1, 1, "1,1 1,2 2,2 2,1 1,1")]
+        // a single isolated tile is a closed square, scaled by the tile size with row 0 at the top
+        [InlineData(".../.#./.../.../...", 16, 8, "16,24 16,32 32,32 32,24 16,24")]
         // a hole inside a thick wall gets its own contour
         [InlineData("......./.#####./.##.##./.#####./.......", 1, 1,
             "1,2 1,4 6,4 6,1 1,1 1,2 | 3,3 3,2 4,2 4,3 3,3")]
@@ -54,8 +54,6 @@ namespace TELSAFEN.Tests
         [InlineData(".#../..#./....", 1, 1, "1,2 1,3 0,3 0,0 4,0 4,3 2,3 2,2 3,2 3,1 2,1 2,2 1,2")]
         // a map with no free tile has no contour
         [InlineData("##/##", 1, 1, "")]
-        // points are scaled by the tile size, and row 0 is at the top
-        [InlineData(".../.#./.../.../...", 16, 8, "16,24 16,32 32,32 32,24 16,24")]
         public void TracesEachKindOfOutline(string map, float tileWidth, float tileHeight, string expected)
         {
             Assert.Equal(expected, Trace(map, tileWidth, tileHeight));
