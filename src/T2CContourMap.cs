@@ -401,14 +401,14 @@ namespace TELSAFEN
                         // With border blocking on, tiles at the map edge count as having a wall
                         // beyond them, so outlines close against the map edge.
                         if(_mapBorderBlocking)
-                            _blockMap[(int)(y * width + x)] = kBlockMapBorder;
+                            _blockMap[y * width + x] = kBlockMapBorder;
                     }
                         // use the 2d array coordinates to access the TiledMap
                     else
                     {                                                   // these are real tiles we need to init
                         bool isBlockedTile = _tileInfo.IsBlock(x - 1, y - 1);
                         if(isBlockedTile)
-                            _blockMap[(int)(y * width + x)] = kYES;         // 1 = BLOCKED
+                            _blockMap[y * width + x] = kYES;         // 1 = BLOCKED
                     }
                 }
             }
@@ -578,7 +578,7 @@ namespace TELSAFEN
             int mask = (int)_blockMapSize.x;
             // Subtracts 1 on each axis to drop the frame, so frame tiles map to -1 or to the layer
             // size.
-            return new Vector2((int)((index % mask) - 1), (index / (int)_blockMapSize.x) - 1);
+            return new Vector2((index % mask) - 1, (index / (int)_blockMapSize.x) - 1);
         }
         
         // ----------------------------------------
