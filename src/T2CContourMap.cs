@@ -554,7 +554,7 @@ namespace TELSAFEN
                 if(_blockMap[scan] == kBlockMapBorder)
                     continue;
                 
-                if((!blocking && _blockMap[scan] == 0) || (blocking && _blockMap[scan] == 1))
+                if((!blocking && _blockMap[scan] == 0) || (blocking && _blockMap[scan] == kYES))
                 {
                     return scan;
                 }
