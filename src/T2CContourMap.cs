@@ -568,17 +568,17 @@ namespace TELSAFEN
         // ----------------------------------------
         private Vector2 tileCoordForIndex(int index)
         {
-            int mask = (int)_layerSize.x;
-            return new Vector2((index % mask), (index / (int)_layerSize.x));
+            int width = (int)_layerSize.x;
+            return new Vector2((index % width), (index / width));
         }
         
         // ----------------------------------------
         private Vector2 tileCoordForBlockMapIndex(int index)
         {
-            int mask = (int)_blockMapSize.x;
+            int width = (int)_blockMapSize.x;
             // Subtracts 1 on each axis to drop the frame, so frame tiles map to -1 or to the layer
             // size.
-            return new Vector2((index % mask) - 1, (index / (int)_blockMapSize.x) - 1);
+            return new Vector2((index % width) - 1, (index / width) - 1);
         }
         
         // ----------------------------------------
