@@ -321,10 +321,9 @@ namespace TELSAFEN
             if(segments.Count >= 3)
             {
                 Vector2 lastMinus1 = segments[segments.Count-1];
-                Vector2 firstPluss1 = segments[1];
-                Vector2 firstMinus1 = segments[0];
+                Vector2 firstPlus1 = segments[1];
 
-                if(isPointOnSameLine(lastMinus1, firstPluss1, firstMinus1))
+                if(isPointOnSameLine(lastMinus1, firstPlus1, firstPoint))
                 {                           // the last and first segments are redundant, we can make the first point the 2nd to last point
                     segments[0] = lastMinus1;
                     segments.RemoveAt(segments.Count-1);
